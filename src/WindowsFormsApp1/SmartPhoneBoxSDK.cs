@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -9,6 +10,9 @@ namespace WindowsFormsApp1
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = SmartPhoneBoxSDK.MAX_PHONE_NUMBER_SIZE)]
         public string number;
     }
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void DeviceNotifyCallBack(byte msgType, ref IntPtr pMsg);
 
     public static class SmartPhoneBoxSDK
     {

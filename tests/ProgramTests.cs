@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace WindowsFormsApp1.Tests
+{
+    [CollectionDefinition("ports 9922 and 9923", DisableParallelization = true)]
+    public class FixedPorts
+    {
+    }
+
+    [Collection("ports 9922 and 9923")]
+    public class ProgramTests
+    {
+        const string TestCall = "{\"type\":\"incall\",\"phone\":\"13800000000\"}";
+
+        [Fact]
+        public void StartUpListsTheCaptureDeviceAndTellsTheBackEnd()
+        {
+            using (var program = new RunningProgram())
+                program.WaitForOutput("usbaudiodevice");
+        }
+
+        [Fact]
+        public void PhoneEventsReachTheBackEnd()
+        {
+            using (var program = new RunningProgram())
+            {
+                program.PhoneLine("43 13912345678");
+                Assert.Equal("{\"type\":\"incall\",\"phone\":\"13912345678\"}", program.NextMessage());
+                program.PhoneLine("44");
+                Assert.Equal("{\"type\":\"answer\",\"state\":\"true\"}", program.NextMessage());
+                program.PhoneLine("45");
+                Assert.Equal("{\"type\":\"hangup\",\"phone\":\"13800000000\"}", program.NextMessage());
+            }
+        }
+
+        [Fact]
+        public void CommandsControlThePhone()
+        {
+            using (var program = new RunningProgram())
+            {
+                program.Send("type:call#phone:10086");
+                program.WaitForOutput("SmartPhoneBox: Dial 10086");
+                program.Send("type:answer");
+                program.WaitForOutput("SmartPhoneBox: Answer");
+                program.Send("type:hangup");
+                program.WaitForOutput("SmartPhoneBox: HangUp");
+            }
+        }
+
+        [Fact]
+        public void AMalformedCommandIsReportedAndTheNextStillWorks()
+        {
+            using (var program = new RunningProgram())
+            {
+                program.Send("hello", waitUntilHandled: false);
+                program.WaitForOutput("-------ex!");
+                program.Send("type:hangup");
+                program.WaitForOutput("SmartPhoneBox: HangUp");
+            }
+        }
+
+        [Fact]
+        public void ARecordingStartedAndEndedIsSavedAtTheNameSet()
+        {
+            var folder = NewFolder();
+            using (var program = new RunningProgram(Tone(folder)))
+            {
+                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, "call.wav"));
+                program.Send("type:record#state:start");
+                Thread.Sleep(1000);
+                program.Send("type:recordEnd");
+            }
+            AssertRecordsTheTone(folder, "call.wav");
+        }
+
+        [Fact]
+        public void RecordWithAnotherStateStopsAndADashInTheNameIsSavedAsAColon()
+        {
+            var folder = NewFolder();
+            using (var program = new RunningProgram(Tone(folder)))
+            {
+                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, "call-1.wav"));
+                program.Send("type:record#state:start");
+                Thread.Sleep(1000);
+                program.Send("type:record#state:stop");
+            }
+            AssertRecordsTheTone(folder, "call:1.wav");
+        }
+
+        [Fact]
+        public void TheFormsControlsHangUpToggleRecordingAndSendTheTestCall()
+        {
+            var folder = NewFolder();
+            using (var program = new RunningProgram(Tone(folder)))
+            {
+                // Where the controls show: on a bare X server, Mono puts the form's client area at 22, 22.
+                program.Click(84, 87); // 挂断
+                program.WaitForOutput("SmartPhoneBox: HangUp");
+                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, "form.wav"));
+                program.Click(55, 156); // 录音
+                Thread.Sleep(1000);
+                program.Click(55, 156);
+                program.Click(84, 117); // 数据测试发送, handled once the recording is saved
+                Assert.Equal(TestCall, program.NextMessage());
+            }
+            AssertRecordsTheTone(folder, "form.wav");
+        }
+
+        static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        /// <summary>Three seconds of a 440 Hz tone, as 8 kHz 16-bit mono PCM: the stand-in microphone's input.</summary>
+        static string Tone(string folder)
+        {
+            var file = Path.Combine(folder, "tone.wav");
+            using (var writer = new BinaryWriter(File.Create(file)))
+            {
+                writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+                writer.Write(36 + 48000);
+                writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(8000);
+                writer.Write(16000);
+                writer.Write((short)2);
+                writer.Write((short)16);
+                writer.Write(Encoding.ASCII.GetBytes("data"));
+                writer.Write(48000);
+                for (int i = 0; i < 24000; i++)
+                    writer.Write((short)(8000 * Math.Sin(2 * Math.PI * 440 * i / 8000)));
+            }
+            return file;
+        }
+
+        static void AssertRecordsTheTone(string folder, string name)
+        {
+            var tone = File.ReadAllBytes(Path.Combine(folder, "tone.wav")).Skip(44).ToArray();
+            var saved = File.ReadAllBytes(Path.Combine(folder, name));
+            var recorded = saved.Skip(Encoding.ASCII.GetString(saved).IndexOf("data") + 8).ToArray();
+            Assert.InRange(recorded.Length, 8000, tone.Length);
+            Assert.Equal(tone.Take(recorded.Length), recorded);
+            Directory.Delete(folder, true);
+        }
+    }
+}
