@@ -67,29 +67,26 @@ namespace WindowsFormsApp1.Tests
         [Fact]
         public void ARecordingStartedAndEndedIsSavedAtTheNameSet()
         {
-            var folder = NewFolder();
-            using (var program = new RunningProgram(Tone(folder)))
-            {
-                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, "call.wav"));
-                program.Send("type:record#state:start");
-                Thread.Sleep(1000);
-                program.Send("type:recordEnd");
-            }
-            AssertRecordsTheTone(folder, "call.wav");
+            RecordForASecond("call.wav", "type:recordEnd", "call.wav");
         }
 
         [Fact]
         public void RecordWithAnotherStateStopsAndADashInTheNameIsSavedAsAColon()
         {
+            RecordForASecond("call-1.wav", "type:record#state:stop", "call:1.wav");
+        }
+
+        static void RecordForASecond(string nameSent, string stop, string nameSaved)
+        {
             var folder = NewFolder();
             using (var program = new RunningProgram(Tone(folder)))
             {
-                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, "call-1.wav"));
+                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, nameSent));
                 program.Send("type:record#state:start");
                 Thread.Sleep(1000);
-                program.Send("type:record#state:stop");
+                program.Send(stop);
             }
-            AssertRecordsTheTone(folder, "call:1.wav");
+            AssertRecordsTheTone(folder, nameSaved);
         }
 
         [Fact]
