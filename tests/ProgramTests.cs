@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -21,7 +22,11 @@ namespace WindowsFormsApp1.Tests
         public void StartUpListsTheCaptureDeviceAndTellsTheBackEnd()
         {
             using (var program = new RunningProgram())
+            {
                 program.WaitForOutput("usbaudiodevice");
+                // Commands are taken at 127.0.0.1 alone, not at the machine's other addresses such as 127.0.0.2.
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.2", 9922).Dispose());
+            }
         }
 
         [Fact]
@@ -96,16 +101,21 @@ namespace WindowsFormsApp1.Tests
             using (var program = new RunningProgram(Tone(folder)))
             {
                 // Where the controls show: on a bare X server, Mono puts the form's client area at 22, 22.
-                program.Click(84, 87); // 挂断
-                program.WaitForOutput("SmartPhoneBox: HangUp");
-                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, "form.wav"));
-                program.Click(55, 156); // 录音
+                program.Send("type:recordEnd"); // while nothing is recording
+                program.Click(55, 156); // 录音, with no name set: saved at the form's own name
                 Thread.Sleep(1000);
                 program.Click(55, 156);
                 program.Click(84, 117); // 数据测试发送, handled once the recording is saved
                 Assert.Equal(TestCall, program.NextMessage());
+                program.Send("type:changeRecordFileName#fileName:" + Path.Combine(folder, "form.wav"));
+                program.Send("type:record#state:start");
+                Thread.Sleep(1000);
+                program.Click(55, 156); // 录音 stops the recording started on 9922
+                program.Click(84, 87); // 挂断
+                program.WaitForOutput("SmartPhoneBox: HangUp");
             }
-            AssertRecordsTheTone(folder, "form.wav");
+            File.Move(Path.Combine(RunningProgram.AppFolder, "D:\\testRecord.wav"), Path.Combine(folder, "testRecord.wav"));
+            AssertRecordsTheTone(folder, "testRecord.wav", "form.wav");
         }
 
         static string NewFolder()
@@ -137,13 +147,16 @@ namespace WindowsFormsApp1.Tests
             return file;
         }
 
-        static void AssertRecordsTheTone(string folder, string name)
+        static void AssertRecordsTheTone(string folder, params string[] names)
         {
             var tone = File.ReadAllBytes(Path.Combine(folder, "tone.wav")).Skip(44).ToArray();
-            var saved = File.ReadAllBytes(Path.Combine(folder, name));
-            var recorded = saved.Skip(Encoding.ASCII.GetString(saved).IndexOf("data") + 8).ToArray();
-            Assert.InRange(recorded.Length, 8000, tone.Length);
-            Assert.Equal(tone.Take(recorded.Length), recorded);
+            foreach (var name in names)
+            {
+                var saved = File.ReadAllBytes(Path.Combine(folder, name));
+                var recorded = saved.Skip(Encoding.ASCII.GetString(saved).IndexOf("data") + 8).ToArray();
+                Assert.InRange(recorded.Length, 8000, tone.Length);
+                Assert.Equal(tone.Take(recorded.Length), recorded);
+            }
             Directory.Delete(folder, true);
         }
     }

@@ -18,6 +18,7 @@ namespace WindowsFormsApp1.Tests
     sealed class RunningProgram : IDisposable
     {
         static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);
+        public static readonly string AppFolder = typeof(RunningProgram).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppFolder").Value;
         readonly TcpListener backEnd = new TcpListener(IPAddress.Loopback, 9923);
         readonly BlockingCollection<string> messages = new BlockingCollection<string>();
         readonly BlockingCollection<string> output = new BlockingCollection<string>();
@@ -29,7 +30,7 @@ namespace WindowsFormsApp1.Tests
             new System.Threading.Thread(AnswerBackEnd) { IsBackground = true }.Start();
             var start = new ProcessStartInfo("xvfb-run", "-a mono WindowsFormsApp1.exe")
             {
-                WorkingDirectory = typeof(RunningProgram).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppFolder").Value,
+                WorkingDirectory = AppFolder,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
             };
@@ -86,7 +87,7 @@ namespace WindowsFormsApp1.Tests
         /// </summary>
         public void Send(string command, bool waitUntilHandled = true)
         {
-            using (var client = new TcpClient("127.0.0.1", 9922))
+            using (var client = new TcpClient("127.0.0.1", 9922) { ReceiveTimeout = (int)Patience.TotalMilliseconds })
             {
                 var bytes = Encoding.UTF8.GetBytes(command);
                 client.GetStream().Write(bytes, 0, bytes.Length);
@@ -101,7 +102,7 @@ namespace WindowsFormsApp1.Tests
             var click = new ProcessStartInfo("xdotool", $"search --sync --onlyvisible --name \"USB Audio Device\" mousemove {x} {y} click 1");
             foreach (var variable in File.ReadAllText($"/proc/{ProgramId()}/environ").Split('\0').Where(v => v.StartsWith("DISPLAY=") || v.StartsWith("XAUTHORITY=")))
                 click.Environment[variable.Substring(0, variable.IndexOf('='))] = variable.Substring(variable.IndexOf('=') + 1);
-            Process.Start(click).WaitForExit();
+            Assert.True(Process.Start(click).WaitForExit((int)Patience.TotalMilliseconds), "the form is not shown");
         }
 
         /// <summary>The mono process that xvfb-run started: its child that has a display.</summary>

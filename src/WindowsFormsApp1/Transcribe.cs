@@ -9,8 +9,8 @@ namespace WindowsFormsApp1
     class Transcribe
     {
         public static bool state = false;
-        public WaveInEvent wavIn;
-        private List<byte> audioList = new List<byte>();//导出wav
+        public static WaveInEvent wavIn;
+        private static List<byte> audioList = new List<byte>();//导出wav
 
         public static String FILENAME = "";
         public void Start(String fileName)
@@ -45,9 +45,13 @@ namespace WindowsFormsApp1
                 wavIn.StartRecording();
                 state = true;
             }
+            else if (wavIn == null)
+            {//nothing is recording
+                state = false;
+            }
             else
             {
-                using (WaveFileWriter writer = new WaveFileWriter(FILENAME, wavIn.WaveFormat))
+                using (WaveFileWriter writer = new WaveFileWriter(FILENAME == "" ? fileName : FILENAME, wavIn.WaveFormat))
                 {
                     writer.Write(audioList.ToArray(), 0, audioList.ToArray().Length);
                 }

@@ -16,7 +16,7 @@ namespace WindowsFormsApp1
         }
         public void Start()
         {
-            IPAddress localAddress = IPAddress.Any;
+            IPAddress localAddress = IPAddress.Loopback;
             TcpListener listener = new TcpListener(localAddress, 9922);
             listener.Start(12);
             Thread th = new Thread(() => {
