@@ -7,7 +7,7 @@ namespace WindowsFormsApp1
     public partial class Form1 : Form
     {
         DeviceNotifyCallBack deviceNotifyCallBack;
-        TcpClientServer tcplient;
+        TcpClientServer tcpClient;
         NAudio.Wave.WaveInEvent wavIn;
         Transcribe tran;
         public Form1()
@@ -15,9 +15,9 @@ namespace WindowsFormsApp1
             Opacity = 0;
 
             InitializeComponent();
-            WebSocketServe temp = new WebSocketServe();
-            temp.Start();
-            tcplient = new TcpClientServer();
+            WebSocketServe webSocketServe = new WebSocketServe();
+            webSocketServe.Start();
+            tcpClient = new TcpClientServer();
             tran = new Transcribe();
             cmbRecordDevice.Items.Clear();
             for (int i = 0; i < NAudio.Wave.WaveIn.DeviceCount; i++)
@@ -54,7 +54,7 @@ namespace WindowsFormsApp1
                 if (bConnect)
                 {
                     Console.WriteLine("启动成功----------");
-                    tcplient.Start("type:start#start:true");
+                    tcpClient.Start("type:start#start:true");
                     SmartPhoneBoxSDK.SetNotifyCallBack(deviceNotifyCallBack);        //设置设备的消息回调
                 }
             }
@@ -69,15 +69,15 @@ namespace WindowsFormsApp1
                         CallInfo_t callInfo = (CallInfo_t)Marshal.PtrToStructure(pMsg, typeof(CallInfo_t));
                         string phoneNumber = callInfo.number;
                         Console.WriteLine("新的电话", phoneNumber);
-                        tcplient.Start("type:incall#phone:" + phoneNumber);
+                        tcpClient.Start("type:incall#phone:" + phoneNumber);
                     }
                     break;
                 case 44: //接听
                     Console.WriteLine("用户接听电话");
-                    tcplient.Start("type:answer#state:true");
+                    tcpClient.Start("type:answer#state:true");
                     break;
                 case 45: //挂断
-                    tcplient.Start("type:hangup#phone:13800000000");
+                    tcpClient.Start("type:hangup#phone:13800000000");
                     break;
 
             }
@@ -93,8 +93,8 @@ namespace WindowsFormsApp1
         private void Button2_Click(object sender, EventArgs e)
         {
             TcpClientServer tcpClientServer = new TcpClientServer();
-            String json = "type:incall#phone:13800000000";
-            tcpClientServer.Start(json);
+            String data = "type:incall#phone:13800000000";
+            tcpClientServer.Start(data);
         }
 
         private void BtnRecordDevice_Click(object sender, EventArgs e)

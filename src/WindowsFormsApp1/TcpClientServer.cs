@@ -13,8 +13,8 @@ namespace WindowsFormsApp1
             String[] list = data.Split('#');
             foreach (String item in list)
             {
-                String[] dd = item.Split(':');
-                send += "\"" + dd[0] + "\":\"" + dd[1] + "\",";
+                String[] keyValue = item.Split(':');
+                send += "\"" + keyValue[0] + "\":\"" + keyValue[1] + "\",";
             }
             send = send.Substring(0, send.Length - 1);
             send = "{" + send + "}";

@@ -30,12 +30,12 @@ namespace WindowsFormsApp1
                         string str = Encoding.UTF8.GetString(bytes, 0, len);
                         Console.WriteLine("----str" + str);
                         byte[] sed = new byte[0];
-                        String[] dd = str.Split('#');
+                        String[] list = str.Split('#');
                         Hashtable dic = new Hashtable();
-                        foreach (String item in dd)
+                        foreach (String item in list)
                         {
-                            String[] item1 = item.Split(':');
-                            dic.Add(item1[0], item1[1]);
+                            String[] keyValue = item.Split(':');
+                            dic.Add(keyValue[0], keyValue[1]);
                         }
                         String type = dic["type"].ToString();
                         switch (type)
