@@ -8,7 +8,6 @@ namespace WindowsFormsApp1
     {
         DeviceNotifyCallBack deviceNotifyCallBack;
         TcpClientServer tcpClient;
-        NAudio.Wave.WaveInEvent wavIn;
         Transcribe tran;
         public Form1()
         {
@@ -48,8 +47,7 @@ namespace WindowsFormsApp1
 
             if (bInitializeRes)
             {
-                bool bConnect = false;
-                bConnect = SmartPhoneBoxSDK.IsDeviceConnected();  //检测
+                bool bConnect = SmartPhoneBoxSDK.IsDeviceConnected();  //检测
                 state.Text = bConnect ? "已连接" : "断开";
                 if (bConnect)
                 {

@@ -21,8 +21,7 @@ namespace WindowsFormsApp1
             Thread threadRun = new Thread(() =>
             {
                 Console.WriteLine("----TCP Start");
-                TcpClient client = null;
-                client = new TcpClient();
+                TcpClient client = new TcpClient();
                 //在默认端口启动客户端
                 try
                 {

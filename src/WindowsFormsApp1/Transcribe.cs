@@ -31,7 +31,6 @@ namespace WindowsFormsApp1
                 wavIn.DeviceNumber = 0;
                 Console.WriteLine(0);
                 WaveFileWriter writer = new WaveFileWriter(outputFilename, wavIn.WaveFormat);
-                DateTime setTime = DateTime.Now;
                 wavIn.DataAvailable += (s, a) =>
                 {
                     audioList.AddRange(a.Buffer.Take(a.BytesRecorded));//wav
@@ -53,7 +52,7 @@ namespace WindowsFormsApp1
             {
                 using (WaveFileWriter writer = new WaveFileWriter(FILENAME == "" ? fileName : FILENAME, wavIn.WaveFormat))
                 {
-                    writer.Write(audioList.ToArray(), 0, audioList.ToArray().Length);
+                    writer.Write(audioList.ToArray(), 0, audioList.Count);
                 }
                 audioList.Clear();
                 wavIn.StopRecording();

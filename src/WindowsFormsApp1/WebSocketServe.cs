@@ -29,7 +29,6 @@ namespace WindowsFormsApp1
                         //转换为字符串
                         string str = Encoding.UTF8.GetString(bytes, 0, len);
                         Console.WriteLine("----str" + str);
-                        byte[] sed = new byte[0];
                         String[] list = str.Split('#');
                         Hashtable dic = new Hashtable();
                         foreach (String item in list)
